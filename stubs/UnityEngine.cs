@@ -98,7 +98,7 @@ namespace UnityEngine
 
         static void Triggers()
         {
-            foreach (var b in Live().Where(b => b.GetType().GetMethod("OnTriggerEnter2D") != null))
+            foreach (var b in Live().Where(b => b.Method("OnTriggerEnter2D") != null))
             {
                 var own = b.GetComponent<Collider2D>();
                 if (own == null) continue;
@@ -118,7 +118,7 @@ namespace UnityEngine
             var build = builders[pending];
             pending = null;
             build();
-            Awake(scene.ToList());
+            Awake(scene);
         }
 
         internal static Transform Root(GameObject g)
@@ -275,9 +275,11 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) =>
             Engine.invokes.Add(new Engine.Repeat { b = this, method = methodName, rate = repeatRate, next = Time.time + time });
 
+        internal MethodInfo Method(string name) => GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+
         internal void Send(string method, params object[] args)
         {
-            var m = GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            var m = Method(method);
             if (m != null) Engine.Invoke(this, m, args);
         }
     }
