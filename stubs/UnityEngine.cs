@@ -65,15 +65,16 @@ namespace UnityEngine
         {
             Time.deltaTime = frameTime;
             Time.time += frameTime;
-            foreach (var b in Live())
+            var live = Live();
+            foreach (var b in live)
             {
-                if (!b.started && b.gameObject.inScene)
+                if (!b.started && b.gameObject.activeInHierarchy)
                 {
                     b.started = true;
                     b.Send("Start");
                 }
             }
-            foreach (var b in Live()) if (b.gameObject.inScene) b.Send("Update");
+            foreach (var b in live) if (b.gameObject.activeInHierarchy) b.Send("Update");
             invokes.RemoveAll(r => !r.b.gameObject.inScene);
             foreach (var r in invokes.ToList())
             {
