@@ -28,12 +28,13 @@ public class Eventnum : MonoBehaviour
                 MapController.storyPanels[selector].SetActive(true);
                 MapController.storyText.text = storyText;
                 MapController.story.text = story;
-                // There are four choice slots, and slots beyond choiceText are hidden. For
-                // example, two choices hide slots 2 and 3.
+                // There are four choice slots: slots within choiceText are shown and those beyond
+                // it hidden. For example, two choices hide slots 2 and 3.
                 for (int i = 0; i < 4; i++)
                 {
                     if(i < choiceText.Length)
                     {
+                        MapController.choiceBox.GetChild(i).gameObject.SetActive(true);
                         MapController.storyChoices[i].GetComponent<Text>().text = choiceText[i];
                         Debug.Log(choiceText[i]);
                         Debug.Log(MapController.storyChoices[i]);

@@ -47,7 +47,9 @@ public class FightController : MonoBehaviour
 
     void Start()
     {
-        // allies is static and outlives the scene, so the player is added only once.
+        // allies is static and outlives the scene, so allies destroyed with an earlier scene are
+        // dropped and the player is added only once.
+        allies.RemoveAll(ally => ally == null);
         if (!(allies.Contains(player)))
         {
             allies.Add(player);

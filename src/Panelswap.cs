@@ -18,6 +18,7 @@ public class Panelswap : MonoBehaviour
     public GameObject menuPanel;
     public GameObject audioManager;
     bool inOpt;
+    static Panelswap kept;
 
     // Start is called before the first frame update
     void Start()
@@ -28,6 +29,15 @@ public class Panelswap : MonoBehaviour
 
     private void Awake()
     {
+        // Loading this object's scene again brings a new manager, canvas and audio manager, which
+        // take the place of the kept ones.
+        if (kept != null)
+        {
+            Destroy(kept.optPanel.transform.parent.gameObject);
+            Destroy(kept.audioManager);
+            Destroy(kept.gameObject);
+        }
+        kept = this;
         DontDestroyOnLoad(gameObject);
         // Keeps the options panel's parent alive too, otherwise the panel would be destroyed with
         // the scene despite this object surviving.

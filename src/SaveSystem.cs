@@ -28,7 +28,7 @@ public static class SaveSystem
             BinaryFormatter formatter = new BinaryFormatter();
             // Restricts which types the file may turn into during reading.
             formatter.Binder = new SaveDataBinder();
-            FileStream stream = new FileStream(path, FileMode.Open);
+            using FileStream stream = new FileStream(path, FileMode.Open);
 
             // A file holding another top-level type yields null here, which LoadInfo treats like a
             // missing save.

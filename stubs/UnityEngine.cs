@@ -113,7 +113,7 @@ namespace UnityEngine
 
         static void Load()
         {
-            foreach (var g in scene) g.inScene = Root(g).gameObject.kept;
+            foreach (var g in scene) g.gone = !(g.inScene = Root(g).gameObject.kept);
             scene.RemoveAll(g => !g.inScene);
             SceneManager.active = new Scene { name = pending };
             var build = builders[pending];
@@ -152,6 +152,13 @@ namespace UnityEngine
     {
         public virtual string name { get; set; }
         public override string ToString() => name;
+        internal virtual bool Gone => false;
+
+        // As in the engine, an object that is destroyed, or unloaded with its scene, equals null.
+        public static bool operator ==(Object a, Object b) => a is null || a.Gone ? b is null || b.Gone : ReferenceEquals(a, b);
+        public static bool operator !=(Object a, Object b) => !(a == b);
+        public override bool Equals(object o) => base.Equals(o);
+        public override int GetHashCode() => base.GetHashCode();
 
         public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation)
         {
@@ -165,6 +172,7 @@ namespace UnityEngine
 
         public static void Destroy(GameObject obj)
         {
+            foreach (var g in obj.Tree()) g.gone = true;
             Engine.Drop(obj);
             obj.transform.SetParent(null);
         }
@@ -179,7 +187,8 @@ namespace UnityEngine
     public class GameObject : Object
     {
         readonly List<Component> components = new List<Component>();
-        internal bool inScene = true, kept;
+        internal bool inScene = true, kept, gone;
+        internal override bool Gone => gone;
         bool active = true;
         public int layer;
         public Transform transform { get; }
@@ -237,6 +246,7 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
+        internal override bool Gone => gameObject.Gone;
         public T GetComponent<T>() where T : class => gameObject.GetComponent<T>();
         internal Component Copy() => (Component)MemberwiseClone();
     }

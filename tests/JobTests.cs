@@ -117,6 +117,8 @@ public class JobTests
         Assert.DoesNotContain(Engine.scene, g => g.name == "MenuController");
         Run("call GameManager Swap MenuScene");
         Assert.Equal(new[] { false, false }, Active("ResourcePanel", "SaveButton"));
+        Engine.Frame();
+        Assert.All(new[] { "GameManager", "Canvas", "AudioManager" }, n => Assert.Single(Engine.scene, g => g.name == n));
     }
 
     [Fact]
@@ -199,6 +201,10 @@ public class JobTests
         Assert.Equal(new[] { true, false, true, true, false, false }, Active("StoryPanel0", "StoryPanel1", "Choice0", "Choice1", "Choice2", "Choice3"));
         Assert.Equal(new[] { "Title 0", "Story 0", "Fight", "Flee" }, new[] { "StoryText", "Story", "Choice0", "Choice1" }
             .Select(n => Find(n).GetComponentInChildren<Text>().text));
+        var four = NewEvent(0, 0, 50).GetComponent<Eventnum>();
+        four.choiceText = new[] { "A", "B", "C", "D" };
+        four.Story();
+        Assert.Equal(new[] { true, true }, Active("Choice2", "Choice3"));
         Run("call MapController closePanels", "call MapController AddSouls 3", "call MapController AddCoins 5");
         Assert.Equal(new[] { false, false }, Active("StoryPanel0", "StoryPanel1"));
         Assert.Equal((3, 5), (Res.souls, Res.coins));
@@ -220,6 +226,8 @@ public class JobTests
         Assert.InRange(tile.position.x, -6, 6);
         Assert.Equal("HeroAbility3", Get<Image>("HeroAbility").sprite.name);
         Assert.Same(fight.cycleImages[fight.activeCycle], Get<Image>("Image").sprite);
+        Load("FightScene", true);
+        Assert.Equal(new[] { Get<FightController>("FightController").player }, FightController.allies);
     }
 
     [Fact]
