@@ -11,12 +11,12 @@ public static class SaveSystem
 {
     public static void SaveInfo(Resources resources)
     {
-        BinaryFormatter formtter = new BinaryFormatter();
+        BinaryFormatter formatter = new BinaryFormatter();
         // FileMode.Create replaces any earlier save.
         FileStream stream = new FileStream(Application.persistentDataPath + "/data.obama", FileMode.Create);
 
         PlayerData data = new PlayerData(resources);
-        formtter.Serialize(stream, data);
+        formatter.Serialize(stream, data);
         stream.Close();
     }
 
