@@ -104,15 +104,15 @@ public class Panelswap : MonoBehaviour
         inOpt = false;
     }
 
-    public void Hero(bool yo)
+    public void Hero(bool show)
     {
-        heroPanel.SetActive(yo);
-        menuPanel.SetActive(!yo);
+        heroPanel.SetActive(show);
+        menuPanel.SetActive(!show);
     }
-    public void Soul(bool yo)
+    public void Soul(bool show)
     {
-        soulPanel.SetActive(yo);
-        heroPanel.SetActive(!yo);
+        soulPanel.SetActive(show);
+        heroPanel.SetActive(!show);
     }
 
     public void QuitGame()
