@@ -13,7 +13,7 @@ public class Eventnum : MonoBehaviour
     void Start()
     {
         // An event that overlaps terrain within 5 units removes itself on start.
-        foreach (Collider2D anEvent in Physics2D.OverlapCircleAll(transform.position, 5f, terrain))
+        foreach (Collider2D terrainPiece in Physics2D.OverlapCircleAll(transform.position, 5f, terrain))
         {
             Destroy(gameObject);
         }
