@@ -38,7 +38,7 @@ public class FightController : MonoBehaviour
             {
                 // Centres the grid: i=1, j=1 lands at (-6,-2), and i=14, j=7 lands at (7,4).
                 Vector3 pos = new Vector3(i-7, j-3, 0);
-                tileMatrix[i,j] = Instantiate(tilePrefabs[Random.Range(0, tilePrefabs.Length)], pos, Quaternion.Euler(0, 0, 0));
+                tileMatrix[i,j] = Instantiate(tilePrefabs[Random.Range(0, tilePrefabs.Length)], pos, Quaternion.identity);
                 tileMatrix[i,j].transform.SetParent(tileBox.transform);
                 tileDictionary.Add(tileMatrix[i,j], (i,j));
             }
