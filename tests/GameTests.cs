@@ -8,13 +8,13 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// One test a job of shared/JOBS.md, driven as the example drives the scripts, with the rules each
-// job rests on. Every test starts in MenuScene from the state a fresh run has.
-public class JobTests
+// One test for each thing the game does, driven as the example drives the scripts, with the rules
+// each rests on. Every test starts in MenuScene from the state a fresh run has.
+public class GameTests
 {
     readonly StringWriter log = new StringWriter();
 
-    public JobTests()
+    public GameTests()
     {
         Engine.Reset();
         Resources.character = Resources.spirit = 0;
